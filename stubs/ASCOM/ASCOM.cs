@@ -21,8 +21,7 @@ namespace ASCOM
     [AttributeUsage(AttributeTargets.Class)]
     public class DeviceIdAttribute : Attribute
     {
-        public DeviceIdAttribute(string deviceId) { DeviceId = deviceId; }
-        public string DeviceId { get; private set; }
+        public DeviceIdAttribute(string deviceId) { }
         public string DeviceName { get; set; }
     }
 
