@@ -15,7 +15,7 @@ namespace ASCOM.DALVALIO
     //
     // The Guid attribute sets the CLSID for ASCOM.DALVALIO.FilterWheel
     // The ClassInterface/None attribute prevents an empty interface called
-    // _DALRERO from being created and used as the [default] interface
+    // _FilterWheel from being created and used as the [default] interface
     //
 
     [Guid("3004c2fa-3564-46eb-99c8-7fc4cded310d")]
