@@ -142,136 +142,145 @@ namespace ASCOM.DALVALIO
 
             CheckConnected("CommandString: " + command);
 
-            if (raw)
+            try
             {
+                if (raw)
+                {
+                    while (isMoving)
+                        System.Threading.Thread.Sleep(200);
+                    isMoving = true;
+                    SerPort.Transmit(command);
+
+                    response = SerPort.Receive();
+                    isMoving = false;
+                    return response;
+                }
+
                 while (isMoving)
                     System.Threading.Thread.Sleep(200);
-                isMoving = true;
-                SerPort.Transmit(command);
-
-                response = SerPort.Receive();
-                isMoving = false;
-                return response;
-            }
-
-            while (isMoving)
-                System.Threading.Thread.Sleep(200);
 
 
-            short pos;
-            string[] words = command.Split(delimiterChars, 3);
-            if (words[0].Length > 3)
-                words[0] = words[0].Remove(3);
-            words[0] = words[0].ToUpper();
+                short pos;
+                string[] words = command.Split(delimiterChars, 3);
+                if (words[0].Length > 3)
+                    words[0] = words[0].Remove(3);
+                words[0] = words[0].ToUpper();
 
 
-            if (words[0] == "VRS" || words[0] == "VER")
-            {
-                if (oldfirmware)
-                    return string.Empty;
-
-                isMoving = true;
-                SerPort.Transmit("VRS");
-                response = SerPort.Receive();
-                isMoving = false;
-
-                return response;
-            }
-
-            if (words[0] == "MOV" || words[0] == "POS")
-            {
-                if (words.Length >= 2)
+                if (words[0] == "VRS" || words[0] == "VER")
                 {
-                    if (short.TryParse(words[1], out pos))
-                    {
-                        short currentPos = -1;
-                        short count = 0;
-                        string newPos = PositionToHexString(pos);
+                    if (oldfirmware)
+                        return string.Empty;
 
-                        isMoving = true;
-                        while ((currentPos != pos) && (count <= 15))
-                        {
-                            SerPort.Transmit(newPos);
-                            response = SerPort.Receive();
-                            response = "0" + response;
-                            if (response.Length > 2)
-                                response = response.Remove(2);
-                            currentPos = Int16.Parse(response, System.Globalization.NumberStyles.AllowHexSpecifier);
-                            if (oldfirmware)
-                                currentPos--;
-                            count++;
-                        }
-                        isMoving = false;
-                        return currentPos.ToString();
-                    }
-                }
-            }
-
-            if (words[0] == "MXP" || words[0] == "MAX")
-            {
-                if (!oldfirmware)
-                {
                     isMoving = true;
-                    SerPort.Transmit("MXP");
+                    SerPort.Transmit("VRS");
                     response = SerPort.Receive();
-                    response = "0" + response;
-                    if (response.Length > 2)
-                        response = response.Remove(2);
-                    short max = short.Parse(response, System.Globalization.NumberStyles.AllowHexSpecifier);
                     isMoving = false;
 
-                    return max.ToString();
+                    return response;
                 }
-                else // so we can look for it first
+
+                if (words[0] == "MOV" || words[0] == "POS")
                 {
-                    bool timedout = false;
-                    short max = -1;
-
-                    for(short i = 1; (!timedout) && i < 15; i++)
+                    if (words.Length >= 2)
                     {
-                        string newPos = PositionToHexString(i);
-                        isMoving = true;
-                        try
+                        if (short.TryParse(words[1], out pos))
                         {
-                            SerPort.ReceiveTimeout = 10;
+                            short currentPos = -1;
+                            short count = 0;
+                            string newPos = PositionToHexString(pos);
 
-                            SerPort.Transmit(newPos);
-                            response = SerPort.ReceiveCounted(3);
-                            response = "0" + response;
-                            if (response.Length > 2)
-                                response = response.Remove(2);
-                            max = short.Parse(response, System.Globalization.NumberStyles.AllowHexSpecifier);
+                            isMoving = true;
+                            while ((currentPos != pos) && (count <= 15))
+                            {
+                                SerPort.Transmit(newPos);
+                                response = SerPort.Receive();
+                                response = "0" + response;
+                                if (response.Length > 2)
+                                    response = response.Remove(2);
+                                currentPos = Int16.Parse(response, System.Globalization.NumberStyles.AllowHexSpecifier);
+                                if (oldfirmware)
+                                    currentPos--;
+                                count++;
+                            }
                             isMoving = false;
-                        }
-                        catch (TimeoutException )
-                        {
-                            timedout = true;
+                            return currentPos.ToString();
                         }
                     }
-                    SerPort.ReceiveTimeout = Properties.Settings.Default.FWTimeout;
-                    isMoving = false;
-                    return max.ToString();
                 }
-            }
 
-            if (words[0] == "NOW" || words[0] == "CUR")
-            {
-                if (!oldfirmware)
+                if (words[0] == "MXP" || words[0] == "MAX")
                 {
-                    isMoving = true;
-                    SerPort.Transmit("NOW");
-                    response = SerPort.Receive();
-                    response = "0" + response;
-                    if (response.Length > 2)
-                        response = response.Remove(2);
-                    short cur = short.Parse(response, System.Globalization.NumberStyles.AllowHexSpecifier);
-                    isMoving = false;
+                    if (!oldfirmware)
+                    {
+                        isMoving = true;
+                        SerPort.Transmit("MXP");
+                        response = SerPort.Receive();
+                        response = "0" + response;
+                        if (response.Length > 2)
+                            response = response.Remove(2);
+                        short max = short.Parse(response, System.Globalization.NumberStyles.AllowHexSpecifier);
+                        isMoving = false;
 
-                    return cur.ToString();
+                        return max.ToString();
+                    }
+                    else // so we can look for it first
+                    {
+                        bool timedout = false;
+                        short max = -1;
+
+                        for(short i = 1; (!timedout) && i < 15; i++)
+                        {
+                            string newPos = PositionToHexString(i);
+                            isMoving = true;
+                            try
+                            {
+                                SerPort.ReceiveTimeout = 10;
+
+                                SerPort.Transmit(newPos);
+                                response = SerPort.ReceiveCounted(3);
+                                response = "0" + response;
+                                if (response.Length > 2)
+                                    response = response.Remove(2);
+                                max = short.Parse(response, System.Globalization.NumberStyles.AllowHexSpecifier);
+                                isMoving = false;
+                            }
+                            catch (TimeoutException )
+                            {
+                                timedout = true;
+                            }
+                        }
+                        SerPort.ReceiveTimeout = Properties.Settings.Default.FWTimeout;
+                        isMoving = false;
+                        return max.ToString();
+                    }
                 }
-            }
 
-            return "-1";
+                if (words[0] == "NOW" || words[0] == "CUR")
+                {
+                    if (!oldfirmware)
+                    {
+                        isMoving = true;
+                        SerPort.Transmit("NOW");
+                        response = SerPort.Receive();
+                        response = "0" + response;
+                        if (response.Length > 2)
+                            response = response.Remove(2);
+                        short cur = short.Parse(response, System.Globalization.NumberStyles.AllowHexSpecifier);
+                        isMoving = false;
+
+                        return cur.ToString();
+                    }
+                }
+
+                return "-1";
+            }
+            catch
+            {
+                // a failed exchange leaves the wheel free for the next command
+                isMoving = false;
+                throw;
+            }
         }
 
         public void Dispose()

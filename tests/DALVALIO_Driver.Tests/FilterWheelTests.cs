@@ -162,6 +162,8 @@ public class FilterWheelTests : IDisposable
         Assert.Throws<InvalidValueException>(() => driver.Position = 5);
         Assert.Throws<InvalidValueException>(() => driver.Position = -1);
         Assert.Throws<InvalidValueException>(() => driver.Position = 4);
+        // the failed move leaves the driver free for the next command
+        Assert.Equal(0, driver.Position);
     }
 
     [Fact]
