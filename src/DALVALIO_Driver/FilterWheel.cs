@@ -243,6 +243,7 @@ namespace ASCOM.DALVALIO
                                 if (response.Length > 2)
                                     response = response.Remove(2);
                                 max = short.Parse(response, System.Globalization.NumberStyles.AllowHexSpecifier);
+                                max--; // old firmware answers one higher
                                 isMoving = false;
                             }
                             catch (TimeoutException )

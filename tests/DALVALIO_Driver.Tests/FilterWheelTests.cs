@@ -184,8 +184,8 @@ public class FilterWheelTests : IDisposable
     public void OldFirmwareIsProbedForItsHighestSlot()
     {
         Connect(4, 4, "old");
-        // the probe answers as the old firmware does, one higher, and stops at the slot that times out
-        Assert.Equal("4", driver.CommandString("MXP", false));
+        // the probe stops at the slot that times out and gives the highest slot, as new firmware does
+        Assert.Equal("3", driver.CommandString("MXP", false));
         driver.Position = 1;
         Assert.Equal(1, driver.Position);
     }
