@@ -313,37 +313,46 @@ namespace ASCOM.DALVALIO
 
                     SerPort.ReceiveTimeout = Properties.Settings.Default.FWTimeout;
                     SerPort.Connected = true;
-                    string response = SerPort.Receive();
-                    oldfirmware = (response[0] == '1');
-                    SerPort.ClearBuffers();
+                    try
+                    {
+                        string response = SerPort.Receive();
+                        oldfirmware = (response[0] == '1');
+                        SerPort.ClearBuffers();
 
-                    fcDataSet = new System.Data.DataSet();
-                    fcTables = new System.Data.DataTable();
-                    fwPosition = new System.Data.DataColumn();
-                    fwName = new System.Data.DataColumn();
-                    fwFocusOffset = new System.Data.DataColumn();
+                        fcDataSet = new System.Data.DataSet();
+                        fcTables = new System.Data.DataTable();
+                        fwPosition = new System.Data.DataColumn();
+                        fwName = new System.Data.DataColumn();
+                        fwFocusOffset = new System.Data.DataColumn();
 
-                    //fcDataSet
-                    this.fcDataSet.DataSetName = "fcDataSet";
-                    this.fcDataSet.Tables.AddRange(new System.Data.DataTable[] {
-            this.fcTables});
+                        //fcDataSet
+                        this.fcDataSet.DataSetName = "fcDataSet";
+                        this.fcDataSet.Tables.AddRange(new System.Data.DataTable[] {
+                this.fcTables});
 
-                    this.fcTables.Columns.AddRange(new System.Data.DataColumn[] {
-            this.fwPosition,
-            this.fwName,
-            this.fwFocusOffset});
-                    this.fcTables.TableName = "fcTable";
+                        this.fcTables.Columns.AddRange(new System.Data.DataColumn[] {
+                this.fwPosition,
+                this.fwName,
+                this.fwFocusOffset});
+                        this.fcTables.TableName = "fcTable";
 
-                    this.fwPosition.Caption = "#";
-                    this.fwPosition.ColumnName = "fwPosition";
-                    this.fwName.Caption = "ASCOM Filter Name";
-                    this.fwName.ColumnName = "fwName";
-                    this.fwFocusOffset.Caption = "Focus Offset";
-                    this.fwFocusOffset.ColumnName = "fwFocusOffsets";
-                    this.fwFocusOffset.DefaultValue = "0";
-                    System.IO.StringReader fcSR = new
-                    System.IO.StringReader(Properties.Settings.Default.DataSet1);
-                    this.fcDataSet.ReadXml(fcSR, XmlReadMode.IgnoreSchema);
+                        this.fwPosition.Caption = "#";
+                        this.fwPosition.ColumnName = "fwPosition";
+                        this.fwName.Caption = "ASCOM Filter Name";
+                        this.fwName.ColumnName = "fwName";
+                        this.fwFocusOffset.Caption = "Focus Offset";
+                        this.fwFocusOffset.ColumnName = "fwFocusOffsets";
+                        this.fwFocusOffset.DefaultValue = "0";
+                        System.IO.StringReader fcSR = new
+                        System.IO.StringReader(Properties.Settings.Default.DataSet1);
+                        this.fcDataSet.ReadXml(fcSR, XmlReadMode.IgnoreSchema);
+                    }
+                    catch
+                    {
+                        // a connection that fails leaves the port closed
+                        SerPort.Connected = false;
+                        throw;
+                    }
  
                 }
                 else

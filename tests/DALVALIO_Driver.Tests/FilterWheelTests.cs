@@ -137,6 +137,15 @@ public class FilterWheelTests : IDisposable
     }
 
     [Fact]
+    public void ConnectThatFailsLeavesThePortClosed()
+    {
+        StartWheel(3, "");
+        Settings.Default.DataSet1 = (string)Settings.Default.Properties["DataSet1"].DefaultValue;
+        Assert.Throws<System.Xml.XmlException>(() => driver.Connected = true);
+        Assert.False(driver.Connected);
+    }
+
+    [Fact]
     public void NamesAndFocusOffsetsComeFromTheSavedTable()
     {
         Connect(3, 3, "");
